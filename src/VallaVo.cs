@@ -647,26 +647,26 @@ namespace VallaVo
         public int _pInvoiceBegin(string numer, string nazwa1, string nazwa2, string nazwa3, string nazwa4, string nazwa5, string nazwa6, string nip, int codePage)
         {
 
-            // This 1000-byte array is replaced by the GetBytes result on the next line, so the
-            // buffer handed to the driver is exactly as long as the encoded text. For example,
-            // "ABC" gives 3 bytes with no terminating zero.
+            // The encoded text is copied into the start of this zero-filled 1000-byte array, so
+            // the driver gets it followed by a terminating zero. For example, "ABC" gives the
+            // bytes 41 42 43 00.
             byte[] nazwaByte1 = new byte[1000];
-            nazwaByte1 = System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa1);
+            System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa1).CopyTo(nazwaByte1, 0);
 
             byte[] nazwaByte2 = new byte[1000];
-            nazwaByte2 = System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa2);
+            System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa2).CopyTo(nazwaByte2, 0);
 
             byte[] nazwaByte3 = new byte[1000];
-            nazwaByte3 = System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa3);
+            System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa3).CopyTo(nazwaByte3, 0);
 
             byte[] nazwaByte4 = new byte[1000];
-            nazwaByte4 = System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa4);
+            System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa4).CopyTo(nazwaByte4, 0);
 
             byte[] nazwaByte5 = new byte[1000];
-            nazwaByte5 = System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa5);
+            System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa5).CopyTo(nazwaByte5, 0);
 
             byte[] nazwaByte6 = new byte[1000];
-            nazwaByte6 = System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa6);
+            System.Text.Encoding.GetEncoding(codePage).GetBytes(nazwa6).CopyTo(nazwaByte6, 0);
 
             // numer and nip are not re-encoded with codePage, so only ASCII characters in them
             // reach the printer reliably.
