@@ -85,6 +85,12 @@ static void print_rates(const char *title, const long long *totals)
             paper("  %c %s", 'A' + i, money(text, totals[i]));
 }
 
+static void print_vat(void)
+{
+    for (int i = 0; i < vatcount; i++)
+        paper("VAT %c %d.%02d%%", 'A' + i, vat[i] / 100, vat[i] % 100);
+}
+
 static int conditions(void)
 {
     if (!connected)
@@ -200,11 +206,9 @@ int SetVAT(int *count, int a, int b, int c, int d, int e, int f, int g)
     if (doc)
         R(2);
     vatcount = *count;
-    for (int i = 0; i < 7; i++) {
+    for (int i = 0; i < 7; i++)
         vat[i] = i < vatcount ? rates[i] : 0;
-        if (i < vatcount)
-            paper("VAT %c %d.%02d%%", 'A' + i, vat[i] / 100, vat[i] % 100);
-    }
+    print_vat();
     R(0);
 }
 
@@ -631,8 +635,7 @@ int PrinterStatusReport(void)
     paper("PRINTER STATUS REPORT");
     paper("DOCUMENT No %d  DAILY REPORT No %d  RECEIPTS %d  INVOICES %d", docnumber, reportnumber,
           dayreceipts, dayinvoices);
-    for (int i = 0; i < vatcount; i++)
-        paper("VAT %c %d.%02d%%", 'A' + i, vat[i] / 100, vat[i] % 100);
+    print_vat();
     R(0);
 }
 
