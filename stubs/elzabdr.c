@@ -13,7 +13,7 @@
 
 #define R(r) return done(__func__, (r))
 #define NEED_LINK if (!connected) R(1)
-#define NEED_DOC NEED_LINK; if (doc != 1 && doc != 2) R(2)
+#define NEED_DOC { int state = document_state(); if (state) R(state); }
 #define NEED_IDLE NEED_LINK; if (doc) R(2)
 
 static int connected, debug, held;
@@ -27,6 +27,14 @@ static char cashier[64], payname[4][64], lines[3][256], partial[1024];
 static int paid[4], paytotal[4], payrest[4], docnumber, reportnumber, dayreceipts, dayinvoices;
 static time_t clockoffset;
 static char heldpaper[65536];
+
+/* 0 with a receipt or invoice open, else 1 (no link) or 2 */
+static int document_state(void)
+{
+    if (!connected)
+        return 1;
+    return doc == 1 || doc == 2 ? 0 : 2;
+}
 
 static int done(const char *name, int r)
 {
@@ -268,10 +276,9 @@ static int item(int sale, const char *name, int rate, int message, int quantity,
 {
     static const long long scale[] = {1, 10, 100, 1000};
     char text[32], each[32];
-    if (!connected)
-        return 1;
-    if (doc != 1 && doc != 2)
-        return 2;
+    int state = document_state();
+    if (state)
+        return state;
     if (rate < 1 || rate > vatcount || quantity <= 0 || decimals < 0 || decimals > 3)
         return 3;
     *value = ((long long)quantity * price + scale[decimals] / 2) / scale[decimals];
@@ -410,10 +417,9 @@ static void print_footer(void)
 static int end_document(int discount, int type, int *out[7])
 {
     char text[32];
-    if (!connected)
-        return 1;
-    if (doc != 1 && doc != 2)
-        return 2;
+    int state = document_state();
+    if (state)
+        return state;
     if (type == 0 && (discount < 0 || discount > 99))
         return 3;
     for (int i = 0; i < 7; i++) {
